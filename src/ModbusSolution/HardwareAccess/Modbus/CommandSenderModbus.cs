@@ -1,7 +1,7 @@
 /*
  * Turns one high-level device command into a series of register-block Modbus requests and feeds
  * each reply back into the command. Send holds the shared resource lock for the whole series. For
- * the Default and write modes it splits the command's own range into blocks; for every other
+ * the ReadOneVariable and write modes it splits the command's own range into blocks; for every other
  * SendingMode it uses a fixed address window and block size. Each block becomes a ModbusFrame via
  * buildFrame and goes through the frame transmitter's WriteRead. The reply's data bytes, cut to
  * its ByteCount, reach command.LoadResponseFromBytes in ascending address order.
@@ -29,8 +29,8 @@ namespace ModbusSolution.HardwareAccess.Modbus
         [SuppressMessage("Microsoft.Design", "CA1062:Validate arguments of public methods", MessageId = "0", Justification = "A Code Contract is used")]
         public CommandSenderModbus(IFrameTransmitterModbus frameTransmitter, IResource innerResource)
         {
-            System.Diagnostics.Contracts.Contract.Requires<ArgumentNullException>(frameTransmitter != null, "frameTransmitter");
-            System.Diagnostics.Contracts.Contract.Requires<ArgumentNullException>(innerResource != null, "innerResource");
+            System.Diagnostics.Contracts.__ContractsRuntime.Requires<ArgumentNullException>(frameTransmitter != null, "frameTransmitter", "frameTransmitter != null");
+            System.Diagnostics.Contracts.__ContractsRuntime.Requires<ArgumentNullException>(innerResource != null, "innerResource", "innerResource != null");
 
             this.frameTransmitter = frameTransmitter;
             this.innerResource = innerResource;
@@ -51,7 +51,7 @@ namespace ModbusSolution.HardwareAccess.Modbus
         [SuppressMessage("Microsoft.Design", "CA1062:Validate arguments of public methods", MessageId = "0", Justification = "A Code Contract is used")]
         public void Send(IModbusCommand command)
         {
-            System.Diagnostics.Contracts.Contract.Requires<ArgumentNullException>(command != null, "command");
+            System.Diagnostics.Contracts.__ContractsRuntime.Requires<ArgumentNullException>(command != null, "command", "command != null");
 
             // The lock is taken once for the whole multi-request series, so no other holder of the
             // same resource can slip frames in between the blocks of one command; the finally
@@ -59,9 +59,9 @@ namespace ModbusSolution.HardwareAccess.Modbus
             this.Lock();
             try
             {
-                if (command.SendingMode == CommandSendingMode.Default)
+                if (command.SendingMode == CommandSendingMode.ReadOneVariable)
                 {
-                    // Default mode reads the command's own range in blocks of at most 6 registers.
+                    // ReadOneVariable mode reads the command's own range in blocks of at most 6 registers.
                     // The loop bound is inclusive, so when the count is a multiple of 6 the last
                     // pass lands exactly on the end address with 0 registers left, and the check
                     // below skips it. Example: start 10, count 8 reads 6 registers at 10, then 2

@@ -34,18 +34,26 @@ namespace ModbusSolution.HardwareAccess.Modbus
         /// </summary>
         public uint TotalDelay { get; set; }
 
+        public FrameTransmitterModbus(SerialPort serialPort, ILogger logger, bool isDeviceSearcher)
+        {
+            this.serialPort = serialPort;
+            this.logger = logger;
+            this.isDeviceSearcher = isDeviceSearcher;
+        }
+
         [SuppressMessage("StyleCop.CSharp.MaintainabilityRules", "SA1409:RemoveUnnecessaryCode", Justification = "Reviewed. Suppression is OK here.")]
         [SuppressMessage("Microsoft.Design", "CA1062:Validate arguments of public methods", MessageId = "0", Justification = "A Code Contract is used")]
         public ModbusFrame WriteRead(ModbusFrame frame)
         {
             // Only the four function codes handled in writeRead are accepted; any other code fails
             // the contract with ArgumentException.
-            System.Diagnostics.Contracts.Contract.Requires<ArgumentException>(
+            System.Diagnostics.Contracts.__ContractsRuntime.Requires<ArgumentException>(
                 frame.CommandNumber == ModbusUtils.ModbusReadCommandNumber ||    // Only for Selroren 300, 305, 390, 360, 370
                 frame.CommandNumber == ModbusUtils.ModbusReadInputRegisters ||   // Only for Selroren 370, 360
                 frame.CommandNumber == ModbusUtils.ModbusWriteCommandNumber ||   // Only for Selroren 300, 305, 390, 360
                 frame.CommandNumber == ModbusUtils.ModbusWriteCommandNumberM370,   // Only for Selroren 370
-                "Wrong command number");
+                "Wrong command number",
+                "frame.CommandNumber is 0x03, 0x04, 0x10 or 0x06");
 
             // The base Resource lock serializes port access for all callers of this transmitter,
             // separately from the sender's lock, and the finally block releases it even if opening

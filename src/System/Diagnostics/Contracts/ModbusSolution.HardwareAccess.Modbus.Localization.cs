@@ -26,7 +26,7 @@ namespace System.Diagnostics.Contracts
         {
             if (!condition)
             {
-                string displayMsg = System.Diagnostics.Contracts.Internal.ContractHelper.RaiseContractFailedEvent(ContractFailureKind.Precondition, msg, conditionTxt, null);
+                string displayMsg = System.Runtime.CompilerServices.ContractHelper.RaiseContractFailedEvent(ContractFailureKind.Precondition, msg, conditionTxt, null);
                 Exception exception = null;
                 if (typeof(TException).GetConstructor(new Type[] { typeof(string), typeof(string) }) != null)
                 {
