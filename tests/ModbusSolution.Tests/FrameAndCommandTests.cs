@@ -24,15 +24,26 @@ namespace ModbusSolution.Tests
             Assert.Equal(new byte[] { 0x01, 0x10, 0x00, 0x01, 0x00, 0x02, 0x04, 0x00, 0x0A, 0x01, 0x02, 0x92, 0x30 }, frame.ToBytes());
         }
 
-        [Fact]
-        public void FromBytesParsesReadReply()
+        [Theory]
+        [InlineData(new byte[] { 0x01, 0x03, 0x06, 0x00, 0x0A, 0x00, 0x0B, 0x00, 0x0C, 0xC8, 0xB3 })]
+        [InlineData(new byte[] { 0x01, 0x04, 0x06, 0x00, 0x0A, 0x00, 0x0B, 0x00, 0x0C, 0x89, 0x55 })]
+        public void FromBytesParsesReadReply(byte[] reply)
         {
             var frame = new ModbusFrame();
-            frame.FromBytes(new byte[] { 0x01, 0x03, 0x06, 0x00, 0x0A, 0x00, 0x0B, 0x00, 0x0C, 0xC8, 0xB3 });
+            frame.FromBytes(reply);
 
             Assert.Equal(1, frame.SlaveAddress);
             Assert.Equal(6, frame.ByteCount);
             Assert.Equal(new byte[] { 0x00, 0x0A, 0x00, 0x0B, 0x00, 0x0C }, frame.Data.Take(6));
+        }
+
+        [Fact]
+        public void FromBytesAcceptsSingleWriteEcho()
+        {
+            var frame = new ModbusFrame();
+            frame.FromBytes(new byte[] { 0x01, 0x06, 0x00, 0x64, 0x00, 0xA0, 0xC8, 0x6D });
+
+            Assert.Equal(new byte[] { 0xC8, 0x6D }, frame.CheckByte);
         }
 
         [Theory]

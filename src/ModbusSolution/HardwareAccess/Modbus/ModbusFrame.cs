@@ -121,15 +121,16 @@ namespace ModbusSolution.HardwareAccess.Modbus
             fromBytesAssert(frameWithoutCheckByte.Count - currentIndex >= ModbusUtils.CommandSize,
                 Localization.strNotEnoughBytesForCommandNumber);
             currentByte = frameWithoutCheckByte[currentIndex];
-            commandNumber = (byte)((currentByte << 1) >> 1);
+            commandNumber = (byte)((byte)(currentByte << 1) >> 1);
             ++currentIndex;
             // A set top bit in the function byte marks a device exception reply, and the next byte
             // is the error code. analyzeErrorCode always throws, so parsing ends there.
             if (currentByte >> 7 == 1)
             {
+                fromBytesAssert(frameWithoutCheckByte.Count > currentIndex, Localization.strNotEnoughBytesForFields);
                 analyzeErrorCode(frameWithoutCheckByte[currentIndex]);
             }
-            else if (this.CommandNumber == ModbusUtils.ModbusReadCommandNumber)
+            else if (this.CommandNumber == ModbusUtils.ModbusReadCommandNumber || this.CommandNumber == ModbusUtils.ModbusReadInputRegisters)
             {
                 fromBytesAssert(frameWithoutCheckByte.Count - currentIndex >= ModbusUtils.ByteCountSize,
                     Localization.strNotEnoughBytesForByteCount);
@@ -148,17 +149,17 @@ namespace ModbusSolution.HardwareAccess.Modbus
                 this.FillFrameData(frameData);
                 currentIndex += this.ByteCount;
             }
-            else if (this.CommandNumber == ModbusUtils.ModbusWriteCommandNumber)
+            else if (this.CommandNumber == ModbusUtils.ModbusWriteCommandNumber || this.CommandNumber == ModbusUtils.ModbusWriteCommandNumberM370)
             {
-                // A write reply echoes the starting register and register count, two bytes each,
-                // and carries no data, so both are skipped. The check below catches a frame too
-                // short to hold them.
+                // A write reply echoes the starting register and the register count (0x10) or the
+                // written value (0x06), two bytes each, and carries no data, so both are skipped. The
+                // check below catches a frame too short to hold them.
                 currentIndex += 4;
             }
 
             // For any other function code no payload is consumed, so the CRC is read from the two
-            // bytes right after the function byte. Outside the 0x03 path, bytes after the CRC are
-            // ignored.
+            // bytes right after the function byte. Outside the 0x03 and 0x04 path, bytes after the
+            // CRC are ignored.
             fromBytesAssert(frameWithoutCheckByte.Count - currentIndex >= ModbusUtils.CheckByteSize,
                 Localization.strNotEnoughBytesForCheckByte);
             this.CheckByte = frameWithoutCheckByte.GetRange(currentIndex, ModbusUtils.CheckByteSize).ToArray();
