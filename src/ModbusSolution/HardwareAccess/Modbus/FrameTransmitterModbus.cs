@@ -108,8 +108,8 @@ namespace ModbusSolution.HardwareAccess.Modbus
 
             // Timeouts in ms are 200 for reads and 450 for writes, each plus the delay; TotalDelay
             // 100 gives a 300 ms read timeout and a 550 ms write timeout.
-            int timeoutMs1 = 200;
-            int timeoutMs2 = 450;
+            int readTimeoutMs = 200;
+            int writeTimeoutMs = 450;
             int totalDelayMs = this.isDeviceSearcher ? 132 : Convert.ToInt32(this.TotalDelay);
 
             ModbusSerialMaster master = ModbusSerialMaster.CreateRtu(this.serialPort);
@@ -119,7 +119,7 @@ namespace ModbusSolution.HardwareAccess.Modbus
                 // receives the register values as its data.
                 if (frameToSend.CommandNumber == ModbusUtils.ModbusReadCommandNumber || frameToSend.CommandNumber == ModbusUtils.ModbusReadInputRegisters)
                 {
-                    master.Transport.ReadTimeout = timeoutMs1 + totalDelayMs;
+                    master.Transport.ReadTimeout = readTimeoutMs + totalDelayMs;
 
                     try
                     {
@@ -176,23 +176,23 @@ namespace ModbusSolution.HardwareAccess.Modbus
                 }
 
                 // иначе это ModbusWriteCommandNumber или ModbusWriteCommandNumberM370
-                master.Transport.WriteTimeout = timeoutMs2 + totalDelayMs;
-                master.Transport.ReadTimeout = timeoutMs2 + totalDelayMs;
+                master.Transport.WriteTimeout = writeTimeoutMs + totalDelayMs;
+                master.Transport.ReadTimeout = writeTimeoutMs + totalDelayMs;
 
                 // Write path: the payload is ByteCount bytes. The M370 variant takes them from the
                 // start of the frame's Data; the other skips the first 7 bytes of the serialized
                 // frame and takes ByteCount bytes from there.
-                var modbusData = new List<byte>((int)frameToSend.ByteCount);
+                var modbusData = new List<byte>(frameToSend.ByteCount);
 
                 if (frameToSend.CommandNumber == ModbusUtils.ModbusWriteCommandNumberM370)
                 {
                     modbusData.AddRange(frameToSend.Data);
-                    modbusData = modbusData.GetRange(0, (int)frameToSend.ByteCount);
+                    modbusData = modbusData.GetRange(0, frameToSend.ByteCount);
                 }
                 else
                 {
                     modbusData.AddRange(frameData);
-                    modbusData = modbusData.GetRange(7, (int)frameToSend.ByteCount);
+                    modbusData = modbusData.GetRange(7, frameToSend.ByteCount);
                 }
 
                 try
@@ -202,10 +202,10 @@ namespace ModbusSolution.HardwareAccess.Modbus
                     {
                         // The M370 write sends one register value built from the first two payload
                         // bytes read big-endian, so 01 F4 becomes 500.
-                        var writeTest = modbusData.ToArray();
-                        Array.Reverse(writeTest);
-                        ushort test = BitConverter.ToUInt16(writeTest, 0);
-                        response = master.WriteUshortValue(frameToSend.SlaveAddress, regStart, test);
+                        var valueBytes = modbusData.ToArray();
+                        Array.Reverse(valueBytes);
+                        ushort value = BitConverter.ToUInt16(valueBytes, 0);
+                        response = master.WriteUshortValue(frameToSend.SlaveAddress, regStart, value);
                     }
                     else
                     {
