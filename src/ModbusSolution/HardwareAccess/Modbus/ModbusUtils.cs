@@ -37,7 +37,6 @@ namespace ModbusSolution.HardwareAccess.Modbus
             // 0xFFFF ^ 0x01 = 0xFFFE; shifting gives 0x7FFF; the dropped bit is then 1, so 0x3FFF
             // ^ 0xA001 = 0x9FFE.
             ushort CRC = 0xFFFF;
-            int explodedFrameSize = 0;
             foreach (byte val in frameBytes)
             {
                 CRC = (ushort)(CRC ^ val);
@@ -53,8 +52,6 @@ namespace ModbusSolution.HardwareAccess.Modbus
                         CRC >>= 1;
                     }
                 }
-
-                ++explodedFrameSize;
             }
 
             // BitConverter follows machine byte order, so on little-endian hosts the low byte
