@@ -28,7 +28,7 @@ namespace ModbusSolution.HardwareAccess.Modbus
             // A failed check throws an ArgumentOutOfRangeException built by
             // __ContractsRuntime.Requires. That exception's two-string constructor starts with
             // paramName, so the localized message argument ends up as its parameter name.
-            __ContractsRuntime.Requires<ArgumentOutOfRangeException>(commandNumber == 0x03 || commandNumber == 0x04,
+            __ContractsRuntime.Requires<ArgumentOutOfRangeException>(commandNumber == ModbusUtils.ModbusReadCommandNumber || commandNumber == ModbusUtils.ModbusReadInputRegisters,
                 Localization.strInvalidCommandNumberForThisConstructor, "commandNumber == 3 || commandNumber == 4");
             // Only WriteVariables is refused here; any other mode passes this check.
             __ContractsRuntime.Requires<ArgumentException>(sendingMode != CommandSendingMode.WriteVariables,
@@ -56,7 +56,7 @@ namespace ModbusSolution.HardwareAccess.Modbus
         /// <param name="value">Значения переменных.</param>
         public ModbusCommand(byte commandNumber, CommandSendingMode sendingMode, ushort registerStartAddress, byte countOfRegisters, byte address, byte[] value)
         {
-            __ContractsRuntime.Requires<ArgumentOutOfRangeException>(commandNumber == 0x10 || commandNumber == 0x6,
+            __ContractsRuntime.Requires<ArgumentOutOfRangeException>(commandNumber == ModbusUtils.ModbusWriteCommandNumber || commandNumber == ModbusUtils.ModbusWriteCommandNumberM370,
                 Localization.strInvalidCommandNumberForThisConstructor, "commandNumber == 16 || commandNumber == 6");
             __ContractsRuntime.Requires<ArgumentException>(sendingMode == CommandSendingMode.WriteVariables || sendingMode == CommandSendingMode.WriteVariableM370,
                 Localization.strInvalidCommandSendingMode, "sendingMode == CommandSendingMode.WriteVariables || sendingMode == CommandSendingMode.WriteVariableM370");
