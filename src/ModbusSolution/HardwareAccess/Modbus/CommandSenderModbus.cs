@@ -241,7 +241,7 @@ namespace ModbusSolution.HardwareAccess.Modbus
                     // after the loop command.Value holds only the last chunk.
                     var valueList = command.Value.ToList<byte>();
                     int start = 0;
-                    byte regsToRead = command.CountOfRegisters;
+                    byte regsToWrite = command.CountOfRegisters;
 
                     ushort addr = command.RegisterStartAddress;
                     // Example: start 100, count 8, 16 payload bytes. The first pass writes 6
@@ -252,30 +252,30 @@ namespace ModbusSolution.HardwareAccess.Modbus
                     {
                         if (command.CountOfRegisters < 6)
                         {
-                            regsToRead = command.CountOfRegisters;           // есть только одна транзакция для записи
+                            regsToWrite = command.CountOfRegisters;           // есть только одна транзакция для записи
                         }
                         else
                         {
                             if ((command.RegisterStartAddress + command.CountOfRegisters) - addr < 6)
                             {
-                                regsToRead = (byte)((command.RegisterStartAddress + command.CountOfRegisters) - addr);
-                                command.Value = valueList.GetRange(start, regsToRead * 2).ToArray();
-                                start += regsToRead * 2;
+                                regsToWrite = (byte)((command.RegisterStartAddress + command.CountOfRegisters) - addr);
+                                command.Value = valueList.GetRange(start, regsToWrite * 2).ToArray();
+                                start += regsToWrite * 2;
                             }
                             else
                             {
-                                regsToRead = 6;
+                                regsToWrite = 6;
                                 command.Value = valueList.GetRange(start, 6 * 2).ToArray();
-                                start += regsToRead * 2;
+                                start += regsToWrite * 2;
                             }
                         }
 
-                        ModbusFrame response = this.frameTransmitter.WriteRead(this.buildFrame(command, BitConverter.GetBytes(addr).Reverse().ToArray(), BitConverter.GetBytes((short)regsToRead).Reverse().ToArray()));
+                        ModbusFrame response = this.frameTransmitter.WriteRead(this.buildFrame(command, BitConverter.GetBytes(addr).Reverse().ToArray(), BitConverter.GetBytes((short)regsToWrite).Reverse().ToArray()));
                         command.LoadResponseFromBytes(response.Data.Take(response.ByteCount).ToArray());
 
                         // Advancing by the registers just written keeps addr in step with start,
                         // which moved by twice this amount.
-                        addr += regsToRead;
+                        addr += regsToWrite;
                     }
                 }
                 else if (command.SendingMode == CommandSendingMode.ReadInputRegister)
