@@ -277,18 +277,18 @@ namespace ModbusSolution.HardwareAccess.Modbus
                 throw new HardwareException(Localization.strUnknownDeviceError);
             }
 
-            bool hardware = errorCode == 1
-                            || errorCode == 2
-                            || errorCode == 3
-                            || errorCode == 4
-                            || errorCode == 15
-                            || errorCode == 16
-                            || errorCode == 18
-                            || errorCode == 19;
+            bool isHardwareError = errorCode == 1
+                                   || errorCode == 2
+                                   || errorCode == 3
+                                   || errorCode == 4
+                                   || errorCode == 15
+                                   || errorCode == 16
+                                   || errorCode == 18
+                                   || errorCode == 19;
 
             var hardwareException = new HardwareException(string.Format(message));
 
-            if (hardware)
+            if (isHardwareError)
             {
                 hardwareException.Data.Add(true, true);
             }

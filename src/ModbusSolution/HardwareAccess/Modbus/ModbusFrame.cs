@@ -109,43 +109,43 @@ namespace ModbusSolution.HardwareAccess.Modbus
         public void FromBytes(byte[] byteArray)
         {
             // Works on a copy, so indexing and GetRange below never touch the caller's array.
-            List<byte> frameWithoutCheckByte = new List<byte>(byteArray);
+            List<byte> frameBytes = new List<byte>(byteArray);
             int currentIndex = 0;
 
-            fromBytesAssert(frameWithoutCheckByte.Count - currentIndex >= ModbusUtils.AddressSize,
+            fromBytesAssert(frameBytes.Count - currentIndex >= ModbusUtils.AddressSize,
                 Localization.strNotEnoughBytesForAddress);
-            byte currentByte = frameWithoutCheckByte[currentIndex];
+            byte currentByte = frameBytes[currentIndex];
             this.SlaveAddress = currentByte;
             ++currentIndex;
 
-            fromBytesAssert(frameWithoutCheckByte.Count - currentIndex >= ModbusUtils.CommandSize,
+            fromBytesAssert(frameBytes.Count - currentIndex >= ModbusUtils.CommandSize,
                 Localization.strNotEnoughBytesForCommandNumber);
-            currentByte = frameWithoutCheckByte[currentIndex];
+            currentByte = frameBytes[currentIndex];
             commandNumber = (byte)((byte)(currentByte << 1) >> 1);
             ++currentIndex;
             // A set top bit in the function byte marks a device exception reply, and the next byte
             // is the error code. analyzeErrorCode always throws, so parsing ends there.
             if (currentByte >> 7 == 1)
             {
-                fromBytesAssert(frameWithoutCheckByte.Count > currentIndex, Localization.strNotEnoughBytesForFields);
-                analyzeErrorCode(frameWithoutCheckByte[currentIndex]);
+                fromBytesAssert(frameBytes.Count > currentIndex, Localization.strNotEnoughBytesForFields);
+                analyzeErrorCode(frameBytes[currentIndex]);
             }
             else if (this.CommandNumber == ModbusUtils.ModbusReadCommandNumber || this.CommandNumber == ModbusUtils.ModbusReadInputRegisters)
             {
-                fromBytesAssert(frameWithoutCheckByte.Count - currentIndex >= ModbusUtils.ByteCountSize,
+                fromBytesAssert(frameBytes.Count - currentIndex >= ModbusUtils.ByteCountSize,
                     Localization.strNotEnoughBytesForByteCount);
-                this.ByteCount = frameWithoutCheckByte[currentIndex];
+                this.ByteCount = frameBytes[currentIndex];
                 ++currentIndex;
                 // Everything after the address, function and count bytes, minus the two CRC bytes,
                 // must equal the count byte. Example: a 9-byte reply with count 4 leaves 9 - 3 - 2
                 // = 4 data bytes and passes.
-                int countOfFrameDataBytes = frameWithoutCheckByte.Count - currentIndex - ModbusUtils.CheckByteSize;
+                int countOfFrameDataBytes = frameBytes.Count - currentIndex - ModbusUtils.CheckByteSize;
 
                 string errorMessage = string.Format(Localization.strWrongByteCount, countOfFrameDataBytes, this.ByteCount);
                 fromBytesAssert(countOfFrameDataBytes == this.ByteCount,
                     errorMessage);
 
-                List<byte> frameData = frameWithoutCheckByte.GetRange(currentIndex, this.ByteCount);
+                List<byte> frameData = frameBytes.GetRange(currentIndex, this.ByteCount);
                 this.FillFrameData(frameData);
                 currentIndex += this.ByteCount;
             }
@@ -160,13 +160,13 @@ namespace ModbusSolution.HardwareAccess.Modbus
             // For any other function code no payload is consumed, so the CRC is read from the two
             // bytes right after the function byte. Outside the 0x03 and 0x04 path, bytes after the
             // CRC are ignored.
-            fromBytesAssert(frameWithoutCheckByte.Count - currentIndex >= ModbusUtils.CheckByteSize,
+            fromBytesAssert(frameBytes.Count - currentIndex >= ModbusUtils.CheckByteSize,
                 Localization.strNotEnoughBytesForCheckByte);
-            this.CheckByte = frameWithoutCheckByte.GetRange(currentIndex, ModbusUtils.CheckByteSize).ToArray();
+            this.CheckByte = frameBytes.GetRange(currentIndex, ModbusUtils.CheckByteSize).ToArray();
 
             // The CRC covers every byte before the received CRC, address and function bytes
             // included.
-            byte[] calculatedCheckByte = ModbusUtils.CalculateCheckByte(frameWithoutCheckByte.GetRange(0, currentIndex));
+            byte[] calculatedCheckByte = ModbusUtils.CalculateCheckByte(frameBytes.GetRange(0, currentIndex));
 
             string message = string.Format(Localization.strWrongCheckByte, calculatedCheckByte[0], calculatedCheckByte[1], this.CheckByte[0], this.CheckByte[1]);
             fromBytesAssert(calculatedCheckByte[0] == this.CheckByte[0] &&
@@ -250,7 +250,7 @@ namespace ModbusSolution.HardwareAccess.Modbus
 
             // These eight codes get a tag on the exception; every other known code throws the same
             // kind of exception untagged.
-            bool isFlagErrorCode = (errorCode == 1)  ||
+            bool isHardwareError = (errorCode == 1)  ||
                                    (errorCode == 2)  ||
                                    (errorCode == 3)  ||
                                    (errorCode == 4)  ||
@@ -261,7 +261,7 @@ namespace ModbusSolution.HardwareAccess.Modbus
                                    ;
 
             HardwareException exception = new HardwareException(string.Format(errorMessage));
-            if (isFlagErrorCode)
+            if (isHardwareError)
             {
                 // The tag is a Data entry whose key and value are both boxed true, which a catch
                 // block can test for.
